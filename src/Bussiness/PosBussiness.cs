@@ -434,7 +434,7 @@ namespace BelmeTra.Bussiness
         public static String RSAEncrypt(string strPublicKeyPath, string strText)
         {
             string publickey = File.ReadAllText(strPublicKeyPath);
-            publickey = "<RSAKeyValue><Modulus>" + publickey.Replace("\\r\\n", "") + "</Modulus>" + "<Exponent>SAMPLE-STORE</Exponent></RSAKeyValue>";
+            publickey = "<RSAKeyValue><Modulus>" + publickey.Replace("\\r\\n", "") + "</Modulus>" + "<Exponent>AQAB</Exponent></RSAKeyValue>";
             System.Security.Cryptography.RSACryptoServiceProvider rsa = new System.Security.Cryptography.RSACryptoServiceProvider();
             rsa.FromXmlString(publickey);
             byte[] PlainTextBArray = System.Text.Encoding.UTF8.GetBytes(strText);

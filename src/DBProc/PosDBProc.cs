@@ -105,8 +105,7 @@ namespace BelmeTra.DBProc
                 sql.Append(" update POS_INTERFACE set ");
              
                 // With only one of the two values present, the SQL becomes invalid: a leading
-                // comma, or no SET column at all. The bind names VAL1 and VAL2 also do not match
-                // the anonymous members err_code and dateTime.
+                // comma, or no SET column at all.
                 if (!string.IsNullOrEmpty(dateTime))
                 {
                     sql.Append(" VAL2=:VAL2 ");
@@ -118,8 +117,8 @@ namespace BelmeTra.DBProc
                 sql.Append(" WHERE ID= :ID");
                 param = new
                 {
-                    err_code = token,
-                    dateTime = dateTime,
+                    VAL1 = token,
+                    VAL2 = dateTime,
                     ID = id
                 };
                 // Success means at least one row changed; an unknown id returns false with an

@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using BelmeTra.Bussiness;
 using BelmeTra.Data;
 using BelmeTra.DBProc;
@@ -56,6 +59,19 @@ namespace BelmeTra.Tests
 
             Assert.True(created);
             Assert.False(ok);
+        }
+
+        [Fact]
+        public void RSAEncrypt_encrypts_for_the_key_of_the_modulus_file()
+        {
+            using var rsa = RSA.Create(2048);
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, Convert.ToBase64String(rsa.ExportParameters(false).Modulus));
+
+            string cipher = PosBussiness.RSAEncrypt(path, "13800000000");
+
+            Assert.Equal("13800000000", Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(cipher), RSAEncryptionPadding.Pkcs1)));
+            File.Delete(path);
         }
     }
 }
