@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using BelmeTra.InnerData;
 using BelmeTra.Proc;
 using CommonService.Utils.Common;
+using CommonService.Utils.Db;
 using Microsoft.AspNetCore.Builder;
-using Npgsql;
 using Platform;
 using Xunit;
 
@@ -37,8 +39,8 @@ namespace BelmeTra.Tests
             Db.Execute("delete from POS_INTERFACE where ID in (913, 914)");
             foreach (var (id, secret) in new[] { (913, "demo-secret"), (914, "wrong-secret") })
             {
-                Db.Execute("insert into POS_INTERFACE(ID,FDBH,NAME,APPKEY,APPSECRET,URL,VAL1) values (@id,-1,'test','belmetra-demo',@secret,@url,@token)",
-                    ("id", id), ("secret", secret), ("url", Url), ("token", Url + "/oauth/token"));
+                Db.Execute("insert into POS_INTERFACE(ID,FDBH,NAME,APPKEY,APPSECRET,URL,VAL1) values (:ID,-1,'test','belmetra-demo',:SECRET,:URL,:TOKEN)",
+                    new { ID = id, SECRET = secret, URL = Url, TOKEN = Url + "/oauth/token" });
             }
         }
 
@@ -83,37 +85,13 @@ namespace BelmeTra.Tests
     {
     }
 
-    /// <summary>Plain SQL on the database in the setting POS_DB.</summary>
+    /// <summary>SQL on the database in the setting POS_DB, through the stand-in's DbHelper.</summary>
     public static class Db
     {
-        public static void Execute(string sql, params (string, object)[] args)
-        {
-            using var conn = Open();
-            Command(conn, sql, args).ExecuteNonQuery();
-        }
+        public static void Execute(string sql, object param = null) => DbHelper.InsertOrUpdateSqlWithTran(sql, param ?? new { });
 
         /// <summary>The first two columns of each row, as text.</summary>
-        public static List<(string, string)> Rows(string sql, params (string, object)[] args)
-        {
-            using var conn = Open();
-            using var reader = Command(conn, sql, args).ExecuteReader();
-            var rows = new List<(string, string)>();
-            while (reader.Read()) rows.Add((Convert.ToString(reader[0]), Convert.ToString(reader[1])));
-            return rows;
-        }
-
-        private static NpgsqlConnection Open()
-        {
-            var conn = new NpgsqlConnection(ConfigUtils.GetConfigValue("POS_DB"));
-            conn.Open();
-            return conn;
-        }
-
-        private static NpgsqlCommand Command(NpgsqlConnection conn, string sql, (string, object)[] args)
-        {
-            var cmd = new NpgsqlCommand(sql, conn);
-            foreach (var (name, value) in args) cmd.Parameters.AddWithValue(name, value);
-            return cmd;
-        }
+        public static List<(string, string)> Rows(string sql, object param = null) =>
+            DbHelper.SelectAll(sql, param ?? new { }, null).Rows.Cast<DataRow>().Select(r => (r[0].ToString(), r[1].ToString())).ToList();
     }
 }

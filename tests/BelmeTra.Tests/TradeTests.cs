@@ -10,7 +10,7 @@ namespace BelmeTra.Tests
     public class TradeTests
     {
         private static List<(string, string)> Shares(string orderno) =>
-            Db.Rows("select GUID, YHJE::text from ORDER_ITEM_OTHERPAY where ORDERNO=@o and SKFS='31' order by GUID, YHJE", ("o", orderno));
+            Db.Rows("select GUID, YHJE::text from ORDER_ITEM_OTHERPAY where ORDERNO=:O and SKFS='31' order by GUID, YHJE", new { O = orderno });
 
         private static void Consume(string orderno, string transactionId, string mobile, string coupon)
         {
@@ -27,7 +27,7 @@ namespace BelmeTra.Tests
             var products = JObject.Parse(res)["merchants"][0]["products"];
             Assert.Equal(8.33, (double)products[0]["rewards"][0]["value"]);
             Assert.Equal(11.67, (double)products[1]["rewards"][0]["value"]);
-            Assert.Empty(Db.Rows("select GUID, YHJE from ORDER_ITEM_OTHERPAY where ORDERNO=@o", ("o", orderno)));
+            Assert.Empty(Db.Rows("select GUID, YHJE from ORDER_ITEM_OTHERPAY where ORDERNO=:O", new { O = orderno }));
         }
 
         [Fact]
