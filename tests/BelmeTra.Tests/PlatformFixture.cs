@@ -24,7 +24,6 @@ namespace BelmeTra.Tests
     {
         public const string InterfaceId = "913";
         public const string WrongSecretInterfaceId = "914";
-        public string Url { get; private set; }
         private WebApplication app;
 
         public async Task InitializeAsync()
@@ -35,12 +34,12 @@ namespace BelmeTra.Tests
             listener.Stop();
             app = PlatformServer.Create(port, Path.Combine(AppContext.BaseDirectory, "platform.json"));
             await app.StartAsync();
-            Url = "http://127.0.0.1:" + port;
+            string url = "http://127.0.0.1:" + port;
             Db.Execute("delete from POS_INTERFACE where ID in (913, 914)");
             foreach (var (id, secret) in new[] { (913, "demo-secret"), (914, "wrong-secret") })
             {
                 Db.Execute("insert into POS_INTERFACE(ID,FDBH,NAME,APPKEY,APPSECRET,URL,VAL1) values (:ID,-1,'test','belmetra-demo',:SECRET,:URL,:TOKEN)",
-                    new { ID = id, SECRET = secret, URL = Url, TOKEN = Url + "/oauth/token" });
+                    new { ID = id, SECRET = secret, URL = url, TOKEN = url + "/oauth/token" });
             }
         }
 
