@@ -67,11 +67,12 @@ namespace BelmeTra.Bussiness
                     reqStream.Write(bs, 0, bs.Length);
                 }
 
-                // The reader and the response are never disposed, so the connection stays held
-                // until they are collected.
-                var resStream = new StreamReader(request.GetResponse().GetResponseStream());
-                var resString = resStream.ReadToEnd().Trim();
-                response = resString;
+                using (var webResponse = request.GetResponse())
+                using (var resStream = new StreamReader(webResponse.GetResponseStream()))
+                {
+                    var resString = resStream.ReadToEnd().Trim();
+                    response = resString;
+                }
                 LogHelper.InfoInterface("接口接收 ", "[" + url + "]数据:" + response);
             }
             catch (Exception ex)
@@ -83,9 +84,8 @@ namespace BelmeTra.Bussiness
             return true;
         }
         /// <summary>
-        /// GET through RestSharp with a Bearer token. It returns true whenever no exception is
-        /// thrown, even for an error status or an empty body, so callers must check the content
-        /// themselves.
+        /// GET through RestSharp with a Bearer token. It returns false on an exception, on a transport
+        /// error (response then holds its message) and on a status other than 2xx.
         /// </summary>
         public static bool GetTrans_Json(string url, ref string response, string accessToken = "")
         {
@@ -117,6 +117,11 @@ namespace BelmeTra.Bussiness
 
                 response = resp.Content;
                 LogHelper.InfoInterface("接口返回 ", response);
+                if (!resp.IsSuccessful)
+                {
+                    if (resp.ErrorException != null) response = "访问失败：" + resp.ErrorMessage;
+                    return false;
+                }
             }
             catch (Exception ex)
             {
@@ -324,10 +329,13 @@ namespace BelmeTra.Bussiness
                     reqStream.Write(bs, 0, bs.Length);
                 }
 
-                var resStream = new StreamReader(request.GetResponse().GetResponseStream());
-                var resString = resStream.ReadToEnd().Trim();
-                LogHelper.InfoInterface("接收:" + resString, "");
-                response = resString;
+                using (var webResponse = request.GetResponse())
+                using (var resStream = new StreamReader(webResponse.GetResponseStream()))
+                {
+                    var resString = resStream.ReadToEnd().Trim();
+                    LogHelper.InfoInterface("接收:" + resString, "");
+                    response = resString;
+                }
             }
             catch (Exception ex)
             {
@@ -371,10 +379,13 @@ namespace BelmeTra.Bussiness
                     reqStream.Write(bs, 0, bs.Length);
                 }
 
-                var resStream = new StreamReader(request.GetResponse().GetResponseStream());
-                var resString = resStream.ReadToEnd().Trim();
-                LogHelper.InfoInterface("接收:" + resString, "");
-                response = resString;
+                using (var webResponse = request.GetResponse())
+                using (var resStream = new StreamReader(webResponse.GetResponseStream()))
+                {
+                    var resString = resStream.ReadToEnd().Trim();
+                    LogHelper.InfoInterface("接收:" + resString, "");
+                    response = resString;
+                }
             }
             catch (Exception ex)
             {
@@ -475,9 +486,9 @@ namespace BelmeTra.Bussiness
                 if (Trans(url, data, "", ref response))
                 {
                     BaseResponse_Token t = response.FromJson<BaseResponse_Token>();
-                    // The server can answer normally with an error field, so a successful
-                    // transport alone does not mean a token was granted.
-                    if (!string.IsNullOrEmpty(t.error))
+                    // The server can answer normally with an error field or without a token, so a
+                    // successful transport alone does not mean a token was granted.
+                    if (!string.IsNullOrEmpty(t.error) || string.IsNullOrEmpty(t.access_token))
                     {
                         msg = t.error_description;
                         return false;
@@ -565,8 +576,7 @@ namespace BelmeTra.Bussiness
             }
             else
             {
-                // access_token is assumed to be present; if it is missing, a
-                // NullReferenceException is thrown outside the try and is not caught.
+                // GetToken succeeds only with an access_token in res.
                 JObject name = (JObject)JsonConvert.DeserializeObject(res);
                 token = name["access_token"].ToString();
             }
@@ -631,9 +641,9 @@ namespace BelmeTra.Bussiness
                     BaseResponse_Select t = response.FromJson<BaseResponse_Select>();
                     if (!string.IsNullOrEmpty(t.err_code) || !string.IsNullOrEmpty(t.code))
                     {
-                        // On a business error res carries the raw response, but msg stays as
-                        // GetToken left it.
+                        // On a business error res carries the raw response and msg the platform's reason.
                         res = response;
+                        msg = t.err_msg;
                         return false;
                     }
 
@@ -703,6 +713,7 @@ namespace BelmeTra.Bussiness
                     if (!string.IsNullOrEmpty(t.err_code) || !string.IsNullOrEmpty(t.code))
                     {
                         res = response;
+                        msg = t.err_msg;
                         return false;
                     }
                     JObject name = (JObject)JsonConvert.DeserializeObject(response);

@@ -30,9 +30,8 @@ namespace BelmeTra.DBProc
                 id = "903";
             }
 
-            // The cache key is id&sktno and leaves out fdbh, so two stores sharing a till number
-            // and id read each other's cached settings for up to the 240 cache period.
-            res = CacheProc.GetCache<InterfaceParam>("GetInterfaceParam", new string[] { id+"&" + sktno });
+            // The cache key is id&fdbh&sktno, so each store keeps its own settings and FDBH.
+            res = CacheProc.GetCache<InterfaceParam>("GetInterfaceParam", new string[] { id+"&" + fdbh + "&" + sktno });
             if (res != null)
             {
                 return true;
@@ -44,8 +43,9 @@ namespace BelmeTra.DBProc
                 object param = new object();
                 sql.Append("select ID,NAME,APPKEY,APPSECRET,URL,VAL1,VAL2,VAL3,VAL4,VAL5 from POS_INTERFACE WHERE ID=:ID ");
                 // A row with FDBH=-1 acts as a default for every store. When both a store row and
-                // a default row match, whichever comes first wins, because only Rows[0] is read.
+                // a default row match, the store's own row sorts first, and only Rows[0] is read.
                 sql.Append(" AND(FDBH=:FDBH OR FDBH=-1)");
+                sql.Append(" ORDER BY FDBH DESC");
                 param = new
                 {
                     ID= idInt,
@@ -77,7 +77,7 @@ namespace BelmeTra.DBProc
                 if (res != null)
                 {
                     //添加缓存
-                    CacheProc.AddCache("GetInterfaceParam", 240, res, new string[] {id+"&" + sktno });
+                    CacheProc.AddCache("GetInterfaceParam", 240, res, new string[] {id+"&" + fdbh + "&" + sktno });
                 }
                 return true;
             }
@@ -104,15 +104,15 @@ namespace BelmeTra.DBProc
                 object param = new object();
                 sql.Append(" update POS_INTERFACE set ");
              
-                // With only one of the two values present, the SQL becomes invalid: a leading
-                // comma, or no SET column at all.
+                // The comma goes before VAL1 only when VAL2 is set too. With neither value there
+                // is no SET column, and the update fails.
                 if (!string.IsNullOrEmpty(dateTime))
                 {
                     sql.Append(" VAL2=:VAL2 ");
                 }
                 if (!string.IsNullOrEmpty(token))
                 {
-                    sql.Append(" ,VAL1=:VAL1");
+                    sql.Append(string.IsNullOrEmpty(dateTime) ? " VAL1=:VAL1" : " ,VAL1=:VAL1");
                 }
                 sql.Append(" WHERE ID= :ID");
                 param = new

@@ -342,6 +342,7 @@ namespace BelmeTra.Data
     /// </summary>
     public class BaseResponse_Token
     {
+        public string access_token;
         public string error;
         public string error_description;
         public string scope;

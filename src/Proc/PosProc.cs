@@ -209,9 +209,8 @@ namespace BelmeTra.Proc
             }
             else
             {
-                // The failure row stores "-1" in the error field alongside the response text.
-                // res.Replace throws if the business call left res null.
-                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res.Replace(" ", ""), "-1", "", 1, startRowNo);
+                // The failure row stores "-1" in the error field alongside the response text, if any.
+                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res?.Replace(" ", ""), "-1", "", 1, startRowNo);
                 rest.ReturnCode = "-1";
                 if (msg != null)
                 { rest.ReturnMsg = msg; }
@@ -286,7 +285,7 @@ namespace BelmeTra.Proc
             }
             else
             {
-                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res.Replace(" ", ""), "-1", "", 1, startRowNo);
+                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res?.Replace(" ", ""), "-1", "", 1, startRowNo);
                 // ReturnCode "999" marks an uncertain outcome: either no message came back, or the
                 // platform step went through but saving the shares failed. "-1" is a plain
                 // rejection. The match is on the exact message text, so rewording that message
@@ -372,7 +371,7 @@ namespace BelmeTra.Proc
             }
             else
             {
-                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res.Replace(" ", ""), "-1", "", 1, startRowNo);
+                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res?.Replace(" ", ""), "-1", "", 1, startRowNo);
                 // The 999 and -1 codes follow the same rule as in ConsumeCoupon.
                 if (String.IsNullOrEmpty(msg))
                 {
@@ -457,7 +456,7 @@ namespace BelmeTra.Proc
             }
             else
             {
-                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res.Replace(" ", ""), "-1", "", 1, startRowNo);
+                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res?.Replace(" ", ""), "-1", "", 1, startRowNo);
                 rest.ReturnCode = "-1";
                 if (msg != null)
                 { rest.ReturnMsg = msg; }
@@ -529,7 +528,7 @@ namespace BelmeTra.Proc
             }
             else
             {
-                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res.Replace(" ", ""), "-1", "", 1, startRowNo);
+                CommonUtils.SaveIntetfaceInfo(reqObj.StoreId, reqObj.Orderno, "903", "样例商户", req, res?.Replace(" ", ""), "-1", "", 1, startRowNo);
                 rest.ReturnCode = "-1";
                 if (msg != null)
                 { rest.ReturnMsg = msg; }

@@ -45,12 +45,12 @@ namespace BelmeTra.Tests
 
         public Task DisposeAsync() => app.StopAsync();
 
-        /// <summary>PosProc.General on a request for store 1001 through interface 913, as the host sends it.</summary>
-        public static bool General(string tradeType, string orderno, object data, out string res, out string msg)
+        /// <summary>PosProc.General on a request for store 1001 through interface 913 or the one given, as the host sends it.</summary>
+        public static bool General(string tradeType, string orderno, object data, out string res, out string msg, string interfaceId = InterfaceId)
         {
             string request = JsonHelper.ToJson(new P_Innner_Request
             {
-                InterfaceId = InterfaceId, TradeType = tradeType, StoreId = "1001", Sktno = "01",
+                InterfaceId = interfaceId, TradeType = tradeType, StoreId = "1001", Sktno = "01",
                 Orderno = orderno, ChannelCode = "31", Data = data
             });
             bool flag = PosProc.General(request, out object resObj, out msg);

@@ -64,6 +64,10 @@ namespace BelmeTra.Tests
 
             var sale = Assert.Single(JObject.Parse(res)["data"]);
             Assert.Equal("T-" + orderno, (string)sale["transaction_id"]);
+            Db.Execute("delete from POS_INTERFACE where ID=918");
+            Db.Execute("insert into POS_INTERFACE(ID,FDBH,NAME,APPKEY,APPSECRET,URL,VAL1) select 918,FDBH,NAME,APPKEY,APPSECRET,'http://127.0.0.1:1',VAL1 from POS_INTERFACE where ID=913");
+            Assert.False(PlatformFixture.General("QuerySale", orderno, new { mobile = "13900000005" }, out _, out msg, "918"));
+            Assert.StartsWith("调用失败!访问失败：", msg);
         }
 
         [Fact]
