@@ -220,21 +220,22 @@ namespace BelmeTra.DBProc
         }
 
         /// <summary>
-        /// Sums reward values as double. A null or empty list gives 0.0.
+        /// Sums reward values as decimal, so no binary rounding error reaches the stored amount.
+        /// A null or empty list gives 0.0.
         /// </summary>
         public static double GetTotalYHJE(List<reward> res)
         {
-            double sumValue = 0.0;
+            decimal sumValue = 0.0m;
             if (res != null && res.Count > 0)
             {
                 foreach (reward rewardItem in res)
                 {
 
-                    sumValue = sumValue + rewardItem.value;
+                    sumValue = sumValue + (decimal)rewardItem.value;
                 }
             }
 
-            return sumValue;
+            return (double)sumValue;
         }
     }
 }
