@@ -155,8 +155,7 @@ namespace BelmeTra.Proc
             object req = new object();
             // StoreId must be non-empty before anything else, because the settings query filters
             // on it and every log row is keyed by it.
-            String noiseRegEx = reqObj.StoreId;
-            if (String.IsNullOrEmpty(noiseRegEx))
+            if (String.IsNullOrEmpty(reqObj.StoreId))
             {
                 msg = "分店无效";
                 return false;
@@ -234,8 +233,7 @@ namespace BelmeTra.Proc
             resObj = null;
             msg = null;
             object req = new object();
-            String noiseRegEx = reqObj.StoreId;
-            if (String.IsNullOrEmpty(noiseRegEx))
+            if (String.IsNullOrEmpty(reqObj.StoreId))
             {
                 msg = "分店无效";
                 return false;
@@ -323,8 +321,7 @@ namespace BelmeTra.Proc
             resObj = null;
             msg = null;
             object req = new object();
-            String noiseRegEx = reqObj.StoreId;
-            if (String.IsNullOrEmpty(noiseRegEx))
+            if (String.IsNullOrEmpty(reqObj.StoreId))
             {
                 msg = "分店无效";
                 return false;
@@ -406,8 +403,7 @@ namespace BelmeTra.Proc
             resObj = null;
             msg = null;
             P_QuerySale req = new P_QuerySale();
-            String noiseRegEx = reqObj.StoreId;
-            if (String.IsNullOrEmpty(noiseRegEx))
+            if (String.IsNullOrEmpty(reqObj.StoreId))
             {
                 msg = "分店无效";
                 return false;
@@ -479,8 +475,7 @@ namespace BelmeTra.Proc
             resObj = null;
             msg = null;
             P_QueryRefund req = new P_QueryRefund();
-            String noiseRegEx = reqObj.StoreId;
-            if (String.IsNullOrEmpty(noiseRegEx))
+            if (String.IsNullOrEmpty(reqObj.StoreId))
             {
                 msg = "分店无效";
                 return false;
