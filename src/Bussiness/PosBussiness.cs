@@ -357,8 +357,8 @@ namespace BelmeTra.Bussiness
                 // Only the URL is logged, because the body holds client_secret.
                 LogHelper.InfoInterface("发送:" + url, "");
                 byte[] bs = System.Text.Encoding.UTF8.GetBytes(data);
-                string tls2 = ConfigUtils.GetConfigValue("WEB_TLS12");
-                if (tls2.Equals("Y")) System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+                string tls = ConfigUtils.GetConfigValue("WEB_TLS12");
+                if (tls.Equals("Y")) System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                 if (url.StartsWith("https", StringComparison.OrdinalIgnoreCase))
                 {
@@ -577,8 +577,8 @@ namespace BelmeTra.Bussiness
             else
             {
                 // GetToken succeeds only with an access_token in res.
-                JObject name = (JObject)JsonConvert.DeserializeObject(res);
-                token = name["access_token"].ToString();
+                JObject tokenJson = (JObject)JsonConvert.DeserializeObject(res);
+                token = tokenJson["access_token"].ToString();
             }
             try
             {
@@ -629,8 +629,8 @@ namespace BelmeTra.Bussiness
             }
             else
             {
-                JObject name = (JObject)JsonConvert.DeserializeObject(res);
-                token = name["access_token"].ToString();
+                JObject tokenJson = (JObject)JsonConvert.DeserializeObject(res);
+                token = tokenJson["access_token"].ToString();
             }
             try
             {
@@ -648,18 +648,18 @@ namespace BelmeTra.Bussiness
                     }
 
                     LogHelper.Info("peldatia.responseStr=",response);
-                    JObject name = (JObject)JsonConvert.DeserializeObject(response);
+                    JObject responseJson = (JObject)JsonConvert.DeserializeObject(response);
                     // A response without "merchants" throws here; the catch reports it as an
                     // interface error.
-                    string temp= name["merchants"].ToString();
-                    LogHelper.Info("peldatia.temp=", temp);
-                    List<R_Select_merchants_item> r_ = JsonHelper.FromJson<List<R_Select_merchants_item>>(temp);
+                    string merchantsJson = responseJson["merchants"].ToString();
+                    LogHelper.Info("peldatia.merchantsJson=", merchantsJson);
+                    List<R_Select_merchants_item> merchants = JsonHelper.FromJson<List<R_Select_merchants_item>>(merchantsJson);
 
-                    if (r_ != null && r_.Count > 0)
+                    if (merchants != null && merchants.Count > 0)
                     {
                         //保存扣减分摊明细
-                        bool timeOk = PosDBProc.SaveGood_Pay_YHJE(interfaceParam.FDBH, orderno, "", 0, "25", paycode, r_, out msg);
-                        if (!timeOk)
+                        bool saveOk = PosDBProc.SaveGood_Pay_YHJE(interfaceParam.FDBH, orderno, "", 0, "25", paycode, merchants, out msg);
+                        if (!saveOk)
                         {
                             msg = "分摊明细保存失败!";
                             return false;
@@ -700,8 +700,8 @@ namespace BelmeTra.Bussiness
             }
             else
             {
-                JObject name = (JObject)JsonConvert.DeserializeObject(res);
-                token = name["access_token"].ToString();
+                JObject tokenJson = (JObject)JsonConvert.DeserializeObject(res);
+                token = tokenJson["access_token"].ToString();
             }
             try
             {
@@ -716,17 +716,17 @@ namespace BelmeTra.Bussiness
                         msg = t.err_msg;
                         return false;
                     }
-                    JObject name = (JObject)JsonConvert.DeserializeObject(response);
-                    string temp = name["merchants"].ToString();
-                    List<R_Select_merchants_item> r_ = JsonHelper.FromJson<List<R_Select_merchants_item>>(temp);
-                    LogHelper.InfoInterface("temp=", temp);
-                    LogHelper.InfoInterface("r_.Count=", (r_ == null ? 0 : r_.Count).ToString());
-                    if (r_ != null && r_.Count > 0)
+                    JObject responseJson = (JObject)JsonConvert.DeserializeObject(response);
+                    string merchantsJson = responseJson["merchants"].ToString();
+                    List<R_Select_merchants_item> merchants = JsonHelper.FromJson<List<R_Select_merchants_item>>(merchantsJson);
+                    LogHelper.InfoInterface("merchantsJson=", merchantsJson);
+                    LogHelper.InfoInterface("merchants.Count=", (merchants == null ? 0 : merchants.Count).ToString());
+                    if (merchants != null && merchants.Count > 0)
                     {
-                        foreach (var item1 in r_)
+                        foreach (var merchant in merchants)
                         {
                             // products is assumed to be non-null for every merchant.
-                            foreach (var item in item1.products)
+                            foreach (var item in merchant.products)
                             {
                                 if (item.rewards != null && item.rewards.Count > 0)
                                 {
@@ -738,8 +738,8 @@ namespace BelmeTra.Bussiness
                             }
                         }
                         //保存扣减分摊明细
-                        bool timeOk = PosDBProc.SaveGood_Pay_YHJE(interfaceParam.FDBH, orderno, "", 0, "25", paycode, r_, out msg);
-                        if (!timeOk)
+                        bool saveOk = PosDBProc.SaveGood_Pay_YHJE(interfaceParam.FDBH, orderno, "", 0, "25", paycode, merchants, out msg);
+                        if (!saveOk)
                         {
                             msg = "分摊明细保存失败!";
                             return false;
@@ -780,8 +780,8 @@ namespace BelmeTra.Bussiness
             }
             else
             {
-                JObject name = (JObject)JsonConvert.DeserializeObject(res);
-                token = name["access_token"].ToString();
+                JObject tokenJson = (JObject)JsonConvert.DeserializeObject(res);
+                token = tokenJson["access_token"].ToString();
             }
             try
             {
@@ -824,8 +824,8 @@ namespace BelmeTra.Bussiness
             }
             else
             {
-                JObject name = (JObject)JsonConvert.DeserializeObject(res);
-                token = name["access_token"].ToString();
+                JObject tokenJson = (JObject)JsonConvert.DeserializeObject(res);
+                token = tokenJson["access_token"].ToString();
             }
             try
             {
