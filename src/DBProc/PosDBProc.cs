@@ -146,7 +146,7 @@ namespace BelmeTra.DBProc
         /// </summary>
         /// <returns></returns>
         public static bool SaveGood_Pay_YHJE(string storeId, string orderNo, string sktno, long jlbh, string paytype, string paycode,
-           List<R_Select_merchants_item> res, out string msg)
+           List<R_Select_merchants_item> merchants, out string msg)
         {
             // Writes one ORDER_ITEM_OTHERPAY row for each product that has rewards, all in one
             // transaction, so either every share row is saved or none is.
@@ -155,7 +155,7 @@ namespace BelmeTra.DBProc
             int result = -1;
             // A null list returns false without a message. An empty list commits nothing and
             // returns true.
-            if (res == null)
+            if (merchants == null)
             {
                 return false;
             }
@@ -166,7 +166,7 @@ namespace BelmeTra.DBProc
 
             try
             {
-                foreach (R_Select_merchants_item item in res)
+                foreach (R_Select_merchants_item item in merchants)
                 {
                    
                     // A merchant whose products list is null throws here; the catch rolls back the
@@ -223,12 +223,12 @@ namespace BelmeTra.DBProc
         /// Sums reward values as decimal, so no binary rounding error reaches the stored amount.
         /// A null or empty list gives 0.0.
         /// </summary>
-        public static double GetTotalYHJE(List<reward> res)
+        public static double GetTotalYHJE(List<reward> rewards)
         {
             decimal sumValue = 0.0m;
-            if (res != null && res.Count > 0)
+            if (rewards != null && rewards.Count > 0)
             {
-                foreach (reward rewardItem in res)
+                foreach (reward rewardItem in rewards)
                 {
 
                     sumValue = sumValue + (decimal)rewardItem.value;
